@@ -457,6 +457,7 @@ namespace FogofDM {
                 }
             }
             string s = sb.ToString();
+            Log.obj(s);
 
         }
 
