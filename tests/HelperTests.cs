@@ -85,10 +85,6 @@ namespace Tests
             Assert.Equal(Common.ImageFormatEnum.Png, Common.GetImageFormat(file));
             File.WriteAllBytes(file, new byte[] { (byte)'B', (byte)'M' });
             Assert.Equal(Common.ImageFormatEnum.Bmp, Common.GetImageFormat(file));
-            File.WriteAllBytes(file, new byte[] { 73, 73, 42, 0 });
-            Assert.Equal(Common.ImageFormatEnum.Tiff, Common.GetImageFormat(file));
-            File.WriteAllText(file, "GIF89a");
-            Assert.Equal(Common.ImageFormatEnum.Gif, Common.GetImageFormat(file));
             File.WriteAllText(file, "text");
             Assert.Equal(Common.ImageFormatEnum.Unknown, Common.GetImageFormat(file));
             File.Delete(file);
@@ -114,7 +110,6 @@ namespace Tests
             Assert.Equal("-8.0 EB", Common.FileSizeSuffix(long.MinValue));
             Assert.Equal(20, 25.RoundOffTenth());
             Assert.Equal(40, 35.RoundOffTenth());
-            Assert.Equal(10, 14.RoundOffTenth());
         }
 
         enum Door

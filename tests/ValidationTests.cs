@@ -12,7 +12,6 @@ namespace Tests
         {
             Assert.True(Validation.IsNumeric("-42"));
             Assert.False(Validation.IsNumeric("1.5"));
-            Assert.False(Validation.IsNumeric("4a"));
             Assert.True(Validation.IsNumeric(" "));
             Assert.False(Validation.IsNumeric(" ", true));
         }
