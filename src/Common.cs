@@ -34,8 +34,8 @@ namespace FogofDM {
         }
 
         /// <summary>
-        /// Without a debugger attached, this is still true on any machine whose name contains "dev"
-        /// in any letter case.
+        /// With DetectUsingComputerName, this is also true without a debugger on any machine whose
+        /// name contains "dev" in any letter case.
         /// </summary>
         public static bool IsDebug(bool DetectUsingComputerName) {
             bool result = false;
@@ -46,7 +46,7 @@ namespace FogofDM {
             }
 
             /* If the computer's name has the word "DEV" we assume it's in the IDE code */
-            if (result == false && System.Environment.MachineName.ToLower().Contains("dev")) {
+            if (DetectUsingComputerName && result == false && System.Environment.MachineName.ToLower().Contains("dev")) {
                 result = true;
             }
             return result;
@@ -98,11 +98,11 @@ namespace FogofDM {
             myEncoderParameters.Param[0] = myEncoderParameter;
 
             // Only JPEG output gets the quality-90 encoder parameters. Any other format is saved
-            // without encoder parameters.
+            // in that format without encoder parameters.
             if (imageformat == System.Drawing.Imaging.ImageFormat.Jpeg) {
                 img.Save(savefilename, myImageCodecInfo, myEncoderParameters);
             } else {
-                img.Save(savefilename);
+                img.Save(savefilename, imageformat);
             }
         }
 
@@ -389,8 +389,11 @@ namespace FogofDM {
                 byte[] outputBytes = Encoding.UTF8.GetBytes(output);
                 ms.Write(outputBytes, 0, outputBytes.Length);
             } catch (Exception ex) {
-                // If serialization throws, nothing is written and 0 is returned.
-                System.Diagnostics.Debugger.Break();
+                // A failed serialization is passed on, so 0 never stands for an object that could
+                // not be measured.
+                if (System.Diagnostics.Debugger.IsAttached)
+                    System.Diagnostics.Debugger.Break();
+                throw;
             }
             byte[] Array = ms.ToArray();
             return Array.Length;
@@ -399,7 +402,7 @@ namespace FogofDM {
         public static string DeleteLinesFromString(string s, int linesToRemove) {
             // The count limit keeps the text after the removed lines unsplit. The result is null
             // when there are fewer pieces than linesToRemove plus one.
-            return s.Split(System.Environment.NewLine.ToCharArray(), linesToRemove + 1).Skip(linesToRemove).FirstOrDefault();
+            return s.Split(new[] { System.Environment.NewLine }, linesToRemove + 1, StringSplitOptions.None).Skip(linesToRemove).FirstOrDefault();
         }
 
 

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using NLog;
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Mail;
 
 namespace FogofDM
@@ -26,6 +27,8 @@ namespace FogofDM
                 // File streams are skipped and not serialized.
                 if (arg is FileStream)
                     continue;
+                // Attachments are left out of the JSON and given back to the caller's message after.
+                var attachments = (arg as MailMessage)?.Attachments.ToList();
                 if (arg is MailMessage)
                     (arg as MailMessage).Attachments.Clear();
                 var tmp = "err - Serializing object";
@@ -37,6 +40,7 @@ namespace FogofDM
                 {
                     tmp = ex.ToString();
                 }
+                attachments?.ForEach((arg as MailMessage).Attachments.Add);
                 I.Info("{0}", tmp);
             }
         }

@@ -117,9 +117,9 @@ namespace FogofDM
         public static MapFile Load(string mapstorepath, System.IO.FileInfo settingsfile)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(MapFile));
-            TextReader writer = new StreamReader(settingsfile.FullName);
-            MapFile map = (MapFile)serializer.Deserialize(writer);
-            writer.Close();
+            MapFile map;
+            using (TextReader writer = new StreamReader(settingsfile.FullName))
+                map = (MapFile)serializer.Deserialize(writer);
             map._MapStorePath = mapstorepath;
             map.AssignFileInfo();
             return map;
@@ -143,9 +143,7 @@ namespace FogofDM
                 Image img = Image.FromFile(basefile.FullName);
                 mf._MapSettings = new MapSettings() { Size = img.Size, TrueNorth = 0, ZoomSize = Size.Empty, ZoomSizeOneInch = Size.Empty, Position = Point.Empty };
                 mf.BaseFile(basefile);            
-                // Replace acts on every place the extension text appears in the full path, not
-                // only at its end.
-                mf.ThumbnailFile(new FileInfo(basefile.FullName.Replace(basefile.Extension, string.Format(@"{0}{1}", _preThumb, @".jpg"))));
+                mf.ThumbnailFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preThumb, @".jpg")));
                 // Only in debug builds is an old thumbnail removed first; otherwise Save writes
                 // over an existing file.
                 if (Common.IsDebug())
@@ -154,16 +152,17 @@ namespace FogofDM
                 Bitmap newimage = ThumbnailMaker.ResizeImage(img, 140, 110, false);
                 newimage.Save(mf.ThumbnailFile().FullName);
                 mf.ThumbnailFile().Refresh();
-                mf.FogFile(new FileInfo(basefile.FullName.Replace(basefile.Extension, string.Format(@"{0}{1}", _preFog, @".png"))));
+                mf.FogFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preFog, @".png")));
                 if (mf.FogFile().Exists)
                     mf.FogFile().Delete();
                 Bitmap imageNew = new Bitmap(img.Width, img.Height);
                 System.Drawing.Rectangle rectangle = new System.Drawing.Rectangle(0, 0, img.Width, img.Height);
                 // The fog starts fully black, so the player view shows nothing until parts are
                 // revealed.
-                Graphics.FromImage(imageNew).FillRectangle(new SolidBrush(Color.Black), rectangle);
+                using (Graphics fog = Graphics.FromImage(imageNew))
+                    fog.FillRectangle(Brushes.Black, rectangle);
                 imageNew.Save(mf.FogFile().FullName, ImageFormat.Png);
-                mf.ArtFile(new FileInfo(basefile.FullName.Replace(basefile.Extension, string.Format(@"{0}{1}", _preArt, @".png"))));
+                mf.ArtFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preArt, @".png")));
                 if (mf.ArtFile().Exists)
                     mf.ArtFile().Delete();
                 // A new 32bpp ARGB bitmap starts fully transparent, so the art layer is saved
@@ -171,6 +170,11 @@ namespace FogofDM
                 Bitmap imageArt = new Bitmap(img.Width, img.Height, PixelFormat.Format32bppArgb);
                 Graphics g = Graphics.FromImage(imageArt);
                 imageArt.Save(mf.ArtFile().FullName, ImageFormat.Png);
+                g.Dispose();
+                imageArt.Dispose();
+                imageNew.Dispose();
+                newimage.Dispose();
+                img.Dispose();
             }
             else if (mf._MapFileType == MapFileType.Animated)
             {
@@ -195,7 +199,12 @@ namespace FogofDM
                         break;
                 }
                 if (!snappedImage)
+                {
+                    anmImage.Dispose();
+                    dummyMediaPlayer.Dispose();
+                    _libVLC.Dispose();
                     throw new Exception("Screenshot of animated map could not be created.");
+                }
                 // Read before the player is disposed; the video track gives the frame size that
                 // the fog and art layers must match.
                 var anmImageTrack = dummyMediaPlayer.Media.Tracks.FirstOrDefault(x => x.TrackType == TrackType.Video);
@@ -209,27 +218,34 @@ namespace FogofDM
                     ZoomSize = Size.Empty, ZoomSizeOneInch = Size.Empty, Position = Point.Empty 
                 };
                 mf.BaseFile(basefile);
-                mf.ThumbnailFile(new FileInfo(basefile.FullName.Replace(basefile.Extension, string.Format(@"{0}{1}", _preThumb, @".jpg"))));
+                mf.ThumbnailFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preThumb, @".jpg")));
                 if (Common.IsDebug())
                     if(mf.ThumbnailFile().Exists)
                         mf.ThumbnailFile().Delete();
                 Image tmpImage = Image.FromFile(tempFile);
                 Bitmap newimage = ThumbnailMaker.ResizeImage(tmpImage, 140, 110, false);
                 newimage.Save(mf.ThumbnailFile().FullName);
+                tmpImage.Dispose();
+                File.Delete(tempFile);
                 mf.ThumbnailFile().Refresh();
-                mf.FogFile(new FileInfo(basefile.FullName.Replace(basefile.Extension, string.Format(@"{0}{1}", _preFog, @".png"))));
+                mf.FogFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preFog, @".png")));
                 if (mf.FogFile().Exists)
                     mf.FogFile().Delete();
                 Bitmap imageNew = new Bitmap(mf._MapSettings.Size.Width, mf._MapSettings.Size.Height);
                 System.Drawing.Rectangle rectangle = new System.Drawing.Rectangle(0, 0, mf._MapSettings.Size.Width, mf._MapSettings.Size.Height);
-                Graphics.FromImage(imageNew).FillRectangle(new SolidBrush(Color.Black), rectangle);
+                using (Graphics fog = Graphics.FromImage(imageNew))
+                    fog.FillRectangle(Brushes.Black, rectangle);
                 imageNew.Save(mf.FogFile().FullName, ImageFormat.Png);
-                mf.ArtFile(new FileInfo(basefile.FullName.Replace(basefile.Extension, string.Format(@"{0}{1}", _preArt, @".png"))));
+                mf.ArtFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preArt, @".png")));
                 if (mf.ArtFile().Exists)
                     mf.ArtFile().Delete();
                 Bitmap imageArt = new Bitmap(mf._MapSettings.Size.Width, mf._MapSettings.Size.Height, PixelFormat.Format32bppArgb);
                 Graphics g = Graphics.FromImage(imageArt);
                 imageArt.Save(mf.ArtFile().FullName, ImageFormat.Png);
+                g.Dispose();
+                imageArt.Dispose();
+                imageNew.Dispose();
+                newimage.Dispose();
             }
             else if (mf._MapFileType == MapFileType.CouldNotDetermine)
             {
@@ -256,26 +272,32 @@ namespace FogofDM
             ia.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
             System.Drawing.Image image = null;
             // Each layer is loaded through a stream closed right away, so the files are not left
-            // locked and can be overwritten or rotated later.
+            // locked and can be overwritten or rotated later; the base is copied into a new bitmap,
+            // which needs no stream and can be drawn on even when the file has a palette.
             using (FileStream fs = new FileStream(_BaseFile.FullName, FileMode.Open, FileAccess.Read))
+            using (Image layer = Image.FromStream(fs))
             {
-                image = Image.FromStream(fs);
+                image = new Bitmap(layer);
             }
             Graphics graph = Graphics.FromImage(image);
             using (FileStream fs = new FileStream(_ArtFile.FullName, FileMode.Open, FileAccess.Read))
+            using (Image layer = Image.FromStream(fs))
             {
-                graph.DrawImage(Image.FromStream(fs), 0, 0, image.Width, image.Height);
+                graph.DrawImage(layer, 0, 0, image.Width, image.Height);
             }
             if (!IsFogOff)
             {
                 using (FileStream fs = new FileStream(_FogFile.FullName, FileMode.Open, FileAccess.Read))
+                using (Image layer = Image.FromStream(fs))
                 {
-                    graph.DrawImage(Image.FromStream(fs)
+                    graph.DrawImage(layer
                         , new System.Drawing.Rectangle(0, 0, image.Width, image.Height)
                         , 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, ia);
                 }
             }
             graph.Flush();
+            graph.Dispose();
+            ia.Dispose();
             return  image;
         }
         public void RotateMap()

@@ -16,10 +16,10 @@ namespace FogofDM
         public TransparentPanel() 
         {
             // Opaque stops the background from being erased, which would hide what is behind the
-            // panel. The container constructor does not set this style.
+            // panel.
             SetStyle(System.Windows.Forms.ControlStyles.Opaque, true);   
         }
-        public TransparentPanel(System.ComponentModel.IContainer con)
+        public TransparentPanel(System.ComponentModel.IContainer con) : this()
         {
             con.Add(this);
         }

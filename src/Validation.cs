@@ -28,7 +28,8 @@ namespace FogofDM {
             } catch {
                 return false;
             }
-            return true;
+            // A lone '-' leaves no digits.
+            return s.Length > 0;
         }
 
         public static bool IsNumeric(string s) {
@@ -105,8 +106,11 @@ namespace FogofDM {
             bool b = true;
 
             char[] delimiterChars = { ',', ':', ';' };
-            // Empty pieces are dropped, so ",,5" checks only "5". isRequired applies to each item.
+            // Empty pieces are dropped, so ",,5" checks only "5". isRequired applies to each item,
+            // and a required list with no items fails.
             string[] arrS = s.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
+            if (arrS.Length == 0)
+                b = !isRequired;
 
             for (int i = 0; i < arrS.Count(); i++) {
                 if (IsNumeric(arrS[i].Trim(), isRequired) == false) {
@@ -155,6 +159,8 @@ namespace FogofDM {
 
             char[] delimiterChars = { ',', ':', ';' };
             string[] arrS = s.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
+            if (arrS.Length == 0)
+                b = !isRequired;
 
             for (int i = 0; i < arrS.Count(); i++) {
                 if (IsSSN(arrS[i].Trim(), isRequired) == false) {

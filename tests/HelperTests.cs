@@ -83,6 +83,8 @@ namespace Tests
             using (var img = Image.FromFile(file)) Assert.Equal(new Size(10, 20), img.Size);
             using (var img = new Bitmap(20, 10)) img.Save(file, ImageFormat.Png);
             Assert.Equal(Common.ImageFormatEnum.Png, Common.GetImageFormat(file));
+            using (var img = new Bitmap(20, 10)) Common.RotateImage(img, file, ImageFormat.Bmp);
+            Assert.Equal(Common.ImageFormatEnum.Bmp, Common.GetImageFormat(file));
             File.WriteAllBytes(file, new byte[] { (byte)'B', (byte)'M' });
             Assert.Equal(Common.ImageFormatEnum.Bmp, Common.GetImageFormat(file));
             File.WriteAllText(file, "text");
@@ -131,11 +133,14 @@ namespace Tests
         [Fact]
         public void Diagnostics()
         {
-            Assert.Equal(System.Diagnostics.Debugger.IsAttached || Environment.MachineName.ToLower().Contains("dev"), Common.IsDebug());
+            Assert.Equal(System.Diagnostics.Debugger.IsAttached || Environment.MachineName.ToLower().Contains("dev"), Common.IsDebug(true));
             Dictionary<string, string> usage = Common.MemoryUsage();
             Assert.Equal(11, usage.Count);
             Assert.Matches(@"^[\d.,]+ (bytes|KB|MB|GB)$", usage["WorkingSet64"]);
             Assert.Equal(7, Common.GetObjectSize(new { a = 1 }));
+            var loop = new List<object>();
+            loop.Add(loop);
+            Assert.Throws<Newtonsoft.Json.JsonSerializationException>(() => Common.GetObjectSize(loop));
         }
     }
 }

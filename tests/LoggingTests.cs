@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Net.Mail;
 using FogofDM;
 using Xunit;
 
@@ -24,6 +25,10 @@ namespace Tests
             using (var fs = new FileStream(skipped, FileMode.Create))
                 Log.obj(new { first = id }, fs, new { second = id });
             File.Delete(skipped);
+            var mail = new MailMessage();
+            mail.Attachments.Add(new Attachment(new MemoryStream(new byte[] { 1 }), "map.png"));
+            Log.obj(mail);
+            Assert.Single(mail.Attachments);
 
             string log = TodaysLog();
             Assert.Contains("{\"first\":\"" + id + "\"}", log);

@@ -103,6 +103,11 @@ namespace Tests
             map.IsFogOff = true;
             var off = (Bitmap)map.GetMergedMap(ScreenType.PlayerScreen);
             Assert.Equal(255, off.GetPixel(10, 10).R);
+
+            var gif = new FileInfo(Path.Combine(store, "hall.gif"));
+            using (var bmp = new Bitmap(20, 10)) bmp.Save(gif.FullName, ImageFormat.Gif);
+            var indexed = MapFile.CreateMap(store, gif, "tab", MapFileType.Static);
+            Assert.Equal(0, ((Bitmap)indexed.GetMergedMap(ScreenType.PlayerScreen)).GetPixel(5, 5).R);
         }
 
         [Fact]
