@@ -118,8 +118,8 @@ namespace FogofDM
         {
             XmlSerializer serializer = new XmlSerializer(typeof(MapFile));
             MapFile map;
-            using (TextReader writer = new StreamReader(settingsfile.FullName))
-                map = (MapFile)serializer.Deserialize(writer);
+            using (TextReader reader = new StreamReader(settingsfile.FullName))
+                map = (MapFile)serializer.Deserialize(reader);
             map._MapStorePath = mapstorepath;
             map.AssignFileInfo();
             return map;
@@ -149,41 +149,39 @@ namespace FogofDM
                 if (Common.IsDebug())
                     if (mf.ThumbnailFile().Exists)
                         mf.ThumbnailFile().Delete();
-                Bitmap newimage = ThumbnailMaker.ResizeImage(img, 140, 110, false);
-                newimage.Save(mf.ThumbnailFile().FullName);
+                Bitmap thumbnail = ThumbnailMaker.ResizeImage(img, 140, 110, false);
+                thumbnail.Save(mf.ThumbnailFile().FullName);
                 mf.ThumbnailFile().Refresh();
                 mf.FogFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preFog, @".png")));
                 if (mf.FogFile().Exists)
                     mf.FogFile().Delete();
-                Bitmap imageNew = new Bitmap(img.Width, img.Height);
+                Bitmap imageFog = new Bitmap(img.Width, img.Height);
                 System.Drawing.Rectangle rectangle = new System.Drawing.Rectangle(0, 0, img.Width, img.Height);
                 // The fog starts fully black, so the player view shows nothing until parts are
                 // revealed.
-                using (Graphics fog = Graphics.FromImage(imageNew))
+                using (Graphics fog = Graphics.FromImage(imageFog))
                     fog.FillRectangle(Brushes.Black, rectangle);
-                imageNew.Save(mf.FogFile().FullName, ImageFormat.Png);
+                imageFog.Save(mf.FogFile().FullName, ImageFormat.Png);
                 mf.ArtFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preArt, @".png")));
                 if (mf.ArtFile().Exists)
                     mf.ArtFile().Delete();
                 // A new 32bpp ARGB bitmap starts fully transparent, so the art layer is saved
                 // empty and adds nothing when merged.
                 Bitmap imageArt = new Bitmap(img.Width, img.Height, PixelFormat.Format32bppArgb);
-                Graphics g = Graphics.FromImage(imageArt);
                 imageArt.Save(mf.ArtFile().FullName, ImageFormat.Png);
-                g.Dispose();
                 imageArt.Dispose();
-                imageNew.Dispose();
-                newimage.Dispose();
+                imageFog.Dispose();
+                thumbnail.Dispose();
                 img.Dispose();
             }
             else if (mf._MapFileType == MapFileType.Animated)
             {
-                LibVLC _libVLC = new LibVLC();
+                LibVLC libVLC = new LibVLC();
                 Core.Initialize();
-                var anmImage = new Media(_libVLC, new Uri(basefile.FullName));
-                anmImage.AddOption(":no-audio");
-                var dummyMediaPlayer = new MediaPlayer(anmImage) { EnableHardwareDecoding = true, Fullscreen = false };
-                dummyMediaPlayer.Play();
+                var media = new Media(libVLC, new Uri(basefile.FullName));
+                media.AddOption(":no-audio");
+                var mediaPlayer = new MediaPlayer(media) { EnableHardwareDecoding = true, Fullscreen = false };
+                mediaPlayer.Play();
                 // The player needs time to start before a snapshot can succeed.
                 System.Threading.Thread.Sleep(25);
                 string tempFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.ChangeExtension(Guid.NewGuid().ToString(), ".jpg"));
@@ -194,27 +192,27 @@ namespace FogofDM
                 for (int i = 0; i < 25; i++)
                 {
                     System.Threading.Thread.Sleep(25);
-                    snappedImage = dummyMediaPlayer.TakeSnapshot(0, tempFile, 0, 0);
+                    snappedImage = mediaPlayer.TakeSnapshot(0, tempFile, 0, 0);
                     if (snappedImage)
                         break;
                 }
                 if (!snappedImage)
                 {
-                    anmImage.Dispose();
-                    dummyMediaPlayer.Dispose();
-                    _libVLC.Dispose();
+                    media.Dispose();
+                    mediaPlayer.Dispose();
+                    libVLC.Dispose();
                     throw new Exception("Screenshot of animated map could not be created.");
                 }
                 // Read before the player is disposed; the video track gives the frame size that
                 // the fog and art layers must match.
-                var anmImageTrack = dummyMediaPlayer.Media.Tracks.FirstOrDefault(x => x.TrackType == TrackType.Video);
-                anmImage.Dispose();
-                dummyMediaPlayer.Dispose();
-                _libVLC.Dispose();
+                var videoTrack = mediaPlayer.Media.Tracks.FirstOrDefault(x => x.TrackType == TrackType.Video);
+                media.Dispose();
+                mediaPlayer.Dispose();
+                libVLC.Dispose();
 
                 mf._MapSettings = new MapSettings() 
                 {
-                    Size = new Size((int)anmImageTrack.Data.Video.Width, (int)anmImageTrack.Data.Video.Height), TrueNorth = 0,
+                    Size = new Size((int)videoTrack.Data.Video.Width, (int)videoTrack.Data.Video.Height), TrueNorth = 0,
                     ZoomSize = Size.Empty, ZoomSizeOneInch = Size.Empty, Position = Point.Empty 
                 };
                 mf.BaseFile(basefile);
@@ -222,30 +220,28 @@ namespace FogofDM
                 if (Common.IsDebug())
                     if(mf.ThumbnailFile().Exists)
                         mf.ThumbnailFile().Delete();
-                Image tmpImage = Image.FromFile(tempFile);
-                Bitmap newimage = ThumbnailMaker.ResizeImage(tmpImage, 140, 110, false);
-                newimage.Save(mf.ThumbnailFile().FullName);
-                tmpImage.Dispose();
+                Image snapshot = Image.FromFile(tempFile);
+                Bitmap thumbnail = ThumbnailMaker.ResizeImage(snapshot, 140, 110, false);
+                thumbnail.Save(mf.ThumbnailFile().FullName);
+                snapshot.Dispose();
                 File.Delete(tempFile);
                 mf.ThumbnailFile().Refresh();
                 mf.FogFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preFog, @".png")));
                 if (mf.FogFile().Exists)
                     mf.FogFile().Delete();
-                Bitmap imageNew = new Bitmap(mf._MapSettings.Size.Width, mf._MapSettings.Size.Height);
+                Bitmap imageFog = new Bitmap(mf._MapSettings.Size.Width, mf._MapSettings.Size.Height);
                 System.Drawing.Rectangle rectangle = new System.Drawing.Rectangle(0, 0, mf._MapSettings.Size.Width, mf._MapSettings.Size.Height);
-                using (Graphics fog = Graphics.FromImage(imageNew))
+                using (Graphics fog = Graphics.FromImage(imageFog))
                     fog.FillRectangle(Brushes.Black, rectangle);
-                imageNew.Save(mf.FogFile().FullName, ImageFormat.Png);
+                imageFog.Save(mf.FogFile().FullName, ImageFormat.Png);
                 mf.ArtFile(new FileInfo(string.Format(@"{0}{1}{2}", Path.ChangeExtension(basefile.FullName, null), _preArt, @".png")));
                 if (mf.ArtFile().Exists)
                     mf.ArtFile().Delete();
                 Bitmap imageArt = new Bitmap(mf._MapSettings.Size.Width, mf._MapSettings.Size.Height, PixelFormat.Format32bppArgb);
-                Graphics g = Graphics.FromImage(imageArt);
                 imageArt.Save(mf.ArtFile().FullName, ImageFormat.Png);
-                g.Dispose();
                 imageArt.Dispose();
-                imageNew.Dispose();
-                newimage.Dispose();
+                imageFog.Dispose();
+                thumbnail.Dispose();
             }
             else if (mf._MapFileType == MapFileType.CouldNotDetermine)
             {
