@@ -59,13 +59,13 @@ namespace FogofDM {
         /// inside maxSize. For example, 800x600 into 400x400 gives 0.5 and 0.667, so the result is
         /// 400x300. Smaller sizes are scaled up, and fractions are truncated.
         /// </summary>
-        public static Size ScaleSize(Size SetSizeToThisVariable, Size maxSize) {
-            double widthScale = (maxSize.Width / (double)SetSizeToThisVariable.Width);
-            double heightScale = (maxSize.Height / (double)SetSizeToThisVariable.Height);
+        public static Size ScaleSize(Size size, Size maxSize) {
+            double widthScale = (maxSize.Width / (double)size.Width);
+            double heightScale = (maxSize.Height / (double)size.Height);
             double unifiedScaling = Math.Min(widthScale, heightScale);
 
-            int newWidth = (int)(SetSizeToThisVariable.Width * unifiedScaling);
-            int newHeight = (int)(SetSizeToThisVariable.Height * unifiedScaling);
+            int newWidth = (int)(size.Width * unifiedScaling);
+            int newHeight = (int)(size.Height * unifiedScaling);
             return new Size(newWidth, newHeight);
         }
 
@@ -216,7 +216,7 @@ namespace FogofDM {
         public static string TrimSpacesBetweenString(string s) {
             // An empty separator array splits on any whitespace. Tabs and newlines also collapse,
             // and leading and trailing whitespace is dropped: "  a \t\n b " becomes "a b".
-            return string.Join(" ", s.Split(new char[0], StringSplitOptions.RemoveEmptyEntries).ToList().Select(w => w.Trim()));
+            return string.Join(" ", s.Split(new char[0], StringSplitOptions.RemoveEmptyEntries).Select(w => w.Trim()));
         }
 
 
@@ -388,15 +388,14 @@ namespace FogofDM {
                 string output = Newtonsoft.Json.JsonConvert.SerializeObject(TestObject);
                 byte[] outputBytes = Encoding.UTF8.GetBytes(output);
                 ms.Write(outputBytes, 0, outputBytes.Length);
-            } catch (Exception ex) {
+            } catch (Exception) {
                 // A failed serialization is passed on, so 0 never stands for an object that could
                 // not be measured.
                 if (System.Diagnostics.Debugger.IsAttached)
                     System.Diagnostics.Debugger.Break();
                 throw;
             }
-            byte[] Array = ms.ToArray();
-            return Array.Length;
+            return ms.ToArray().Length;
         }
 
         public static string DeleteLinesFromString(string s, int linesToRemove) {
@@ -515,10 +514,10 @@ namespace FogofDM {
 
 
         public static void DeleteOldLogFiles(string s) {
-            var x = new System.IO.DirectoryInfo(s);
+            var folder = new System.IO.DirectoryInfo(s);
             // A missing folder is a no-op.
-            if (x.Exists) {
-                foreach (System.IO.FileInfo file in x.GetFiles()) {
+            if (folder.Exists) {
+                foreach (System.IO.FileInfo file in folder.GetFiles()) {
                     // Every top-level file created more than 15 days before now, in local time, is
                     // deleted, whatever its name. A failed Delete throws and stops the loop.
                     if (file.CreationTime < DateTime.Now.AddDays(-15)) {
@@ -565,7 +564,7 @@ namespace FogofDM {
 
 
         public static bool IsFileVideo(string fileextension) {
-            var x = new string[] { ".3g2"
+            var videoExtensions = new string[] { ".3g2"
                                 , ".3gp"
                                 , ".amv"
                                 , ".asf"
@@ -615,8 +614,7 @@ namespace FogofDM {
             };
             // The match is exact and case-sensitive and needs the leading dot, so ".MP4" or "mp4"
             // gives false.
-            bool result = x.Contains(fileextension);
-            return result;
+            return videoExtensions.Contains(fileextension);
 
         }
 
