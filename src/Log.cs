@@ -9,11 +9,11 @@ namespace FogofDM
 {
     public static class Log
     {
-        static Logger I { get; }
+        static Logger Logger { get; }
 
         static Log()
         {
-            I = NLog.LogManager.GetCurrentClassLogger();
+            Logger = NLog.LogManager.GetCurrentClassLogger();
         }
 
         /// <summary>
@@ -28,20 +28,20 @@ namespace FogofDM
                 if (arg is FileStream)
                     continue;
                 // Attachments are left out of the JSON and given back to the caller's message after.
-                var attachments = (arg as MailMessage)?.Attachments.ToList();
-                if (arg is MailMessage)
-                    (arg as MailMessage).Attachments.Clear();
-                var tmp = "err - Serializing object";
+                var mail = arg as MailMessage;
+                var attachments = mail?.Attachments.ToList();
+                mail?.Attachments.Clear();
+                var text = "err - Serializing object";
                 try
                 {
-                    tmp = JsonConvert.SerializeObject(arg);
+                    text = JsonConvert.SerializeObject(arg);
                 }
                 catch (Exception ex)
                 {
-                    tmp = ex.ToString();
+                    text = ex.ToString();
                 }
-                attachments?.ForEach((arg as MailMessage).Attachments.Add);
-                I.Info("{0}", tmp);
+                attachments?.ForEach(mail.Attachments.Add);
+                Logger.Info("{0}", text);
             }
         }
 
@@ -50,21 +50,21 @@ namespace FogofDM
         /// </summary>
         public static void obj(string message, params object[] args)
         {
-            I.Info(message);
+            Logger.Info(message);
             foreach (var arg in args)
             {
                 if (arg is System.IO.FileStream)
                     continue;
-                var tmp = "err - Serializing object";
+                var text = "err - Serializing object";
                 try
                 {
-                    tmp = JsonConvert.SerializeObject(arg);
+                    text = JsonConvert.SerializeObject(arg);
                 }
                 catch (Exception ex)
                 {
-                    tmp = ex.ToString();
+                    text = ex.ToString();
                 }
-                I.Info("{0}", tmp);
+                Logger.Info("{0}", text);
             }
         }
 
