@@ -19,9 +19,9 @@ namespace FogofDM
             // panel.
             SetStyle(System.Windows.Forms.ControlStyles.Opaque, true);   
         }
-        public TransparentPanel(System.ComponentModel.IContainer con) : this()
+        public TransparentPanel(System.ComponentModel.IContainer container) : this()
         {
-            con.Add(this);
+            container.Add(this);
         }
         [DefaultValue(50)]
         public int Opacity

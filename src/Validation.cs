@@ -22,7 +22,7 @@ namespace FogofDM {
                 if (s.StartsWith("-"))
                     s = s.Substring(1);
                 foreach (char c in s) {
-                    if (!c.ToString().All(char.IsDigit))
+                    if (!char.IsDigit(c))
                         return false;
                 }
             } catch {
@@ -108,12 +108,12 @@ namespace FogofDM {
             char[] delimiterChars = { ',', ':', ';' };
             // Empty pieces are dropped, so ",,5" checks only "5". isRequired applies to each item,
             // and a required list with no items fails.
-            string[] arrS = s.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
-            if (arrS.Length == 0)
+            string[] items = s.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
+            if (items.Length == 0)
                 b = !isRequired;
 
-            for (int i = 0; i < arrS.Count(); i++) {
-                if (IsNumeric(arrS[i].Trim(), isRequired) == false) {
+            for (int i = 0; i < items.Length; i++) {
+                if (IsNumeric(items[i].Trim(), isRequired) == false) {
                     b = false;
                 }
             }
@@ -158,12 +158,12 @@ namespace FogofDM {
             bool b = true;
 
             char[] delimiterChars = { ',', ':', ';' };
-            string[] arrS = s.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
-            if (arrS.Length == 0)
+            string[] items = s.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
+            if (items.Length == 0)
                 b = !isRequired;
 
-            for (int i = 0; i < arrS.Count(); i++) {
-                if (IsSSN(arrS[i].Trim(), isRequired) == false) {
+            for (int i = 0; i < items.Length; i++) {
+                if (IsSSN(items[i].Trim(), isRequired) == false) {
                     b = false;
                 }
             }
@@ -188,8 +188,8 @@ namespace FogofDM {
                     // Stripping the sign does not change the result, because '-' is not a digit.
                     s = s.Substring(1);
                 }
-                var x = new string(s.Where(c => char.IsDigit(c)).ToArray());
-                if (x.Length > 0) { b = true; }
+                var digits = new string(s.Where(c => char.IsDigit(c)).ToArray());
+                if (digits.Length > 0) { b = true; }
             } catch {
                 return false;
             }
